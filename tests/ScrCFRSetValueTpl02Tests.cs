@@ -41,6 +41,8 @@ public class ScrCFRSetValueTpl02Tests
 		screen.OnOpen(unit);
 	}
 
+	private static void AssertBothFlagsFalse() => Assert.True(Tag("Flags/OK").ValueScript == false && Tag("Flags/End").ValueScript == false);
+
 	[Fact]
 	public void OpenShowsTheValueAndClearsBothFlags()
 	{
@@ -48,7 +50,7 @@ public class ScrCFRSetValueTpl02Tests
 		Tag("Flags/End").ValueScript = true;
 		Open();
 		Assert.Equal("10", TextBox1.Text);
-		Assert.True(Tag("Flags/OK").ValueScript == false && Tag("Flags/End").ValueScript == false);
+		AssertBothFlagsFalse();
 
 		Tag("Line/Speed").ValueScript = true;
 		Assert.Throws<InvalidCastException>(() => screen.OnOpen(unit));
@@ -102,7 +104,7 @@ public class ScrCFRSetValueTpl02Tests
 		Tag("Flags/OK").ValueScript = true;
 		Tag("Flags/End").ValueScript = true;
 		screen.Button2_MouseUp(unit);
-		Assert.True(Tag("Flags/OK").ValueScript == false && Tag("Flags/End").ValueScript == false);
+		AssertBothFlagsFalse();
 		Screen signature = SVGraphics.OpenScreens.Last();
 		Assert.Equal("ScrTemplates\\ScrCFRESignTpl02", signature.Path);
 		Assert.Equal(new Dictionary<string, string> { ["eSignOK"] = "Flags/OK", ["eSignEnd"] = "Flags/End" }, signature.Parameters);
@@ -122,7 +124,7 @@ public class ScrCFRSetValueTpl02Tests
 		screen.OnWhile(unit);
 		Assert.Equal("25", (string)Tag("Line/Speed").ValueScript);
 		Assert.Equal(("SetValue", "User: ann - Tag: Line/Speed - Old Value: 10 - New Value: 25"), SVEvent.Events.Single());
-		Assert.True(Tag("Flags/OK").ValueScript == false && Tag("Flags/End").ValueScript == false);
+		AssertBothFlagsFalse();
 		Assert.Empty(SVGraphics.OpenScreens);
 	}
 
@@ -136,7 +138,7 @@ public class ScrCFRSetValueTpl02Tests
 		screen.OnWhile(unit);
 		Assert.Equal("10", (string)Tag("Line/Speed").ValueScript);
 		Assert.Equal(("SetValue", "SetValue Failed - User: ann - Tag: Line/Speed - Old Value: 10 - New Value: 25"), SVEvent.Events.Single());
-		Assert.True(Tag("Flags/OK").ValueScript == false && Tag("Flags/End").ValueScript == false);
+		AssertBothFlagsFalse();
 		Assert.Empty(SVGraphics.OpenScreens);
 	}
 
