@@ -34,11 +34,11 @@ namespace SmartView.CustomLogic
 		{
 			set
 			{
-				m_oWindow = ((IGDocumentWrapper)value).getWindow();
-m_TextBox1 = (ITextBox)(object)((IGDocumentWrapper)value).getScriptGraphicObjectByName("TextBox1");
-m_Button2 = (IButton)(object)((IGDocumentWrapper)value).getScriptGraphicObjectByName("Button2");
-m_Button8 = (IButton)(object)((IGDocumentWrapper)value).getScriptGraphicObjectByName("Button8");
-m_Button9 = (IButton)(object)((IGDocumentWrapper)value).getScriptGraphicObjectByName("Button9");
+				m_oWindow = value.getWindow();
+m_TextBox1 = (ITextBox)value.getScriptGraphicObjectByName("TextBox1");
+m_Button2 = (IButton)value.getScriptGraphicObjectByName("Button2");
+m_Button8 = (IButton)value.getScriptGraphicObjectByName("Button8");
+m_Button9 = (IButton)value.getScriptGraphicObjectByName("Button9");
 			}
 		}
 
@@ -215,7 +215,7 @@ m_Button9 = (IButton)(object)((IGDocumentWrapper)value).getScriptGraphicObjectBy
 
                 // A leading or embedded '#' is removed before the lookup; getScreenTag returns
                 // null for unknown names, and the resulting exception is caught below.
-                string baseTagName = getScreenTag(splited[0].Replace('#'.ToString(), ""))._Name;
+                string baseTagName = getScreenTag(splited[0].Replace("#", ""))._Name;
                 string tagName = baseTagName.Split('/').Last();
                 if (splited.Length > 1)
                 {
@@ -356,11 +356,11 @@ m_Button9 = (IButton)(object)((IGDocumentWrapper)value).getScriptGraphicObjectBy
 					// The old value was read before this write, so the logged "Old Value" is the
 					// value that held before this change.
 					tValue.Value=TextBox1.Text;
-					SVEvent.Send("SetValue",  "User: " + ViewerTagManager.GetTagProperty("CURRENTUSER;0", true).ValueScript + " - Tag: " + tValue.GetMember(".Name").Value + " - Old Value: " + (ScriptVar)oldValue  + " - New Value: " + TextBox1.Text);
+					SVEvent.Send("SetValue",  "User: " + ViewerTagManager.GetTagProperty("CURRENTUSER;0", true).ValueScript + " - Tag: " + tValue.GetMember(".Name").Value + " - Old Value: " + oldValue  + " - New Value: " + TextBox1.Text);
 					}
 					else
 						{
-						SVEvent.Send("SetValue",  "SetValue Failed - User: " + ViewerTagManager.GetTagProperty("CURRENTUSER;0", true).ValueScript + " - Tag: " + tValue.GetMember(".Name").Value + " - Old Value: " + (ScriptVar)oldValue  + " - New Value: " + TextBox1.Text);
+						SVEvent.Send("SetValue",  "SetValue Failed - User: " + ViewerTagManager.GetTagProperty("CURRENTUSER;0", true).ValueScript + " - Tag: " + tValue.GetMember(".Name").Value + " - Old Value: " + oldValue  + " - New Value: " + TextBox1.Text);
 						}
 					
 					// Both flags are cleared before closing so a later opening of this screen does
