@@ -416,12 +416,12 @@ m_Button9 = (IButton)value.getScriptGraphicObjectByName("Button9");
 			bESignEnd.Value=false;
 			//Script CR_FR 87f88cb6-f0d5-4b50-9806-4926aaa51ed1  Begin
 			
-Dictionary<string, string> Param1 = new Dictionary<string, string>();
+Dictionary<string, string> screenParameters = new Dictionary<string, string>();
 // Tag names are passed, not values, so the signature screen writes to the same tags this screen
 // watches.
-Param1.Add("eSignOK",(string)bESign.GetMember(".Name").Value);
-Param1.Add("eSignEnd",(string)bESignEnd.GetMember(".Name").Value);
-SVGraphics.Open("ScrTemplates\\ScrCFRESignTpl02",Param1);
+screenParameters.Add("eSignOK",(string)bESign.GetMember(".Name").Value);
+screenParameters.Add("eSignEnd",(string)bESignEnd.GetMember(".Name").Value);
+SVGraphics.Open("ScrTemplates\\ScrCFRESignTpl02",screenParameters);
 //Script CR_FR 87f88cb6-f0d5-4b50-9806-4926aaa51ed1  End
 //Script CR_FR d2df987a-f24e-4d95-ab0a-2f55420f6b95  End
 		}
