@@ -10,13 +10,13 @@ namespace SmartView.CustomLogic
 {
 	public class ScrCFRSetValueTpl02 : IDocumentLogic
 	{
+		private static bool IsRunningWeb = false;
+		#region SCRIPT OBJECTS 
+
 		/// <summary>
 		/// m_oWindow is static, so all instances of this screen share the last window set through
 		/// Document.
 		/// </summary>
-		private static bool IsRunningWeb = false;
-		#region SCRIPT OBJECTS 
-
 		private static IGWindow m_oWindow;
 		private ScriptTagWrapper m_tValue = ScriptTagWrapper.Default;
 		private ScriptTagWrapper m_bESign = ScriptTagWrapper.Default;
